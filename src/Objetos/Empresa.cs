@@ -1,0 +1,21 @@
+namespace Print_IxvaRel.Objetos
+{
+    public class Empresa
+    {
+        private int _id;
+        private string _nome;
+
+        public int id
+        {
+            get { return _id; }
+            set { _id = value; }
+        }
+        public string nome
+        {
+            get { return _nome; }
+            set { _nome = value; }
+        }
+
+
+    }
+}
