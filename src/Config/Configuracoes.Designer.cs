@@ -84,5 +84,17 @@ namespace Print_IxvaRel.Config {
                 this["iniciarJuntoWindows"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://docsystem.example")]
+        public string site {
+            get {
+                return ((string)(this["site"]));
+            }
+            set {
+                this["site"] = value;
+            }
+        }
     }
 }

@@ -261,6 +261,7 @@ namespace Print_IxvaRel.Controller
 
         internal void Logout()
         {
+            usuarioModel.Logout(usuario);
             usuario.LimpaSenha();
             this.isAutenticado = false;
             usuarioModel.SalvaUsuario(usuario);

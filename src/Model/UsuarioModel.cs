@@ -10,11 +10,12 @@ namespace Print_IxvaRel.Model
 {
     public class UsuarioModel : Model
     {
-        private const string SITE = "https://docsystem.example";
-        private const string URL_LOGIN = "https://docsystem.example/ixvarel/home/logar";
-        private const string URL_LOGOUT = "https://docsystem.example/ixvarel/home/logout";
-        private const string URL_UPLOAD = "https://docsystem.example/ixvarel/documento/cadastrar";
-        private const string URL_JSON = "https://docsystem.example/ixvarel/print_ixvarel/json/";
+        // The server's address is the user setting "site" (Print_IxvaRel.exe.config).
+        private string SITE { get { return data.site; } }
+        private string URL_LOGIN { get { return SITE + "/ixvarel/home/logar"; } }
+        private string URL_LOGOUT { get { return SITE + "/ixvarel/home/logout"; } }
+        private string URL_UPLOAD { get { return SITE + "/ixvarel/documento/cadastrar"; } }
+        private string URL_JSON { get { return SITE + "/ixvarel/print_ixvarel/json/"; } }
         #region atributos
 
         private WebHelper webHelper = new WebHelper();
@@ -53,7 +54,8 @@ namespace Print_IxvaRel.Model
             if (resp == null) return false;
             // A successful login is recognised only by the server redirecting to the main page;
             // the response body is not read.
-            return (resp.ResponseUri.AbsolutePath == "/ixvarel/home/principal");
+            using (resp)
+                return (resp.ResponseUri.AbsolutePath == "/ixvarel/home/principal");
         }
 
         internal bool isSessaoAtiva(Usuario pUsuario)
@@ -75,6 +77,7 @@ namespace Print_IxvaRel.Model
             // list.
             StreamReader s = new StreamReader(resp.GetResponseStream());
             List<Empresa> lst_retorno = webHelper.ParseJsonTo<List<Empresa>>(s.ReadToEnd());
+            resp.Close();
             return lst_retorno;
         }
 
@@ -85,6 +88,7 @@ namespace Print_IxvaRel.Model
             WebResponse resp = webHelper.Requisicao(URL_JSON + "get-pastas", lst_pam);
             StreamReader s = new StreamReader(resp.GetResponseStream());
             List<Pasta> lst_retorno = webHelper.ParseJsonTo<List<Pasta>>(s.ReadToEnd());
+            resp.Close();
             return lst_retorno;
         }
 
@@ -100,6 +104,7 @@ namespace Print_IxvaRel.Model
                 WebResponse resp = webHelper.Requisicao(URL_JSON + "get-subpastas", lst_pam);
                 StreamReader s = new StreamReader(resp.GetResponseStream());
                 string json = s.ReadToEnd();
+                resp.Close();
                 try
                 {
                     // A body that cannot be parsed (for example an HTML error page) also yields
@@ -147,13 +152,14 @@ namespace Print_IxvaRel.Model
 
                 StreamReader s = new StreamReader(webHelper.resposta.GetResponseStream());
                 string msgRetorno = s.ReadToEnd();
+                webHelper.resposta.Close();
                 try
                 {
-                    // The local file is deleted only when it sits directly in the application's
-                    // print folder, whether or not the upload was accepted.
+                    // The local file is deleted only once the upload was accepted, and only when
+                    // it sits directly in the application's print folder.
                     string pastaAplicacao = new AplicacaoModel().GetPastaImpressao();
                     string pastaArquivo = pDocumento.GetPastaArquivo();
-                    if (pastaAplicacao == pastaArquivo)
+                    if (b_response && pastaAplicacao == pastaArquivo)
                         File.Delete(pDocumento.arquivo);
                 }
                 catch (Exception ex_delete)
@@ -173,7 +179,8 @@ namespace Print_IxvaRel.Model
         {
             try
             {
-                webHelper.Requisicao(URL_LOGOUT, null);
+                WebResponse resp = webHelper.Requisicao(URL_LOGOUT, null);
+                if (resp != null) resp.Close();
                 // Logout always reports true when the request itself does not throw, even if the
                 // server never answered.
                 webHelper.FechaConexao();
