@@ -1,3 +1,5 @@
+using System.IO;
+using Microsoft.Win32;
 using Print_IxvaRel.Model;
 using Print_IxvaRel.Objetos;
 using Xunit;
@@ -22,6 +24,28 @@ namespace Print_IxvaRel.Tests
             salvo.LimpaSenha();
             new UsuarioModel().SalvaUsuario(salvo);
             Assert.Null(new UsuarioModel().GetUsuario().GetSenha());
+        }
+
+        [Fact]
+        public void ConfiguracaoSalvaVoltaEIniciaJuntoComOWindows()
+        {
+            string pasta = Path.GetTempPath();
+            new AplicacaoModel().SalvaConfiguracao(new Configuracao { pastaImpressao = pasta, avisarArquivosNovosPasta = false, iniciarJuntoWindows = true });
+
+            var aplicacao = new AplicacaoModel();
+            var salva = aplicacao.GetConfiguracao();
+            Assert.Equal(pasta, salva.pastaImpressao);
+            Assert.False(salva.avisarArquivosNovosPasta);
+            Assert.True(salva.iniciarJuntoWindows);
+            Assert.Equal(pasta, aplicacao.GetPastaImpressao());
+            using (var chave = Registry.CurrentUser.OpenSubKey(AplicacaoModel.CHAVE_INICIAR))
+                Assert.Equal("\"" + typeof(AplicacaoModel).Assembly.Location + "\" /m", chave.GetValue("Print_IxvaRel"));
+
+            salva.iniciarJuntoWindows = false;
+            aplicacao.SalvaConfiguracao(salva);
+            Assert.False(new AplicacaoModel().GetConfiguracao().iniciarJuntoWindows);
+            using (var chave = Registry.CurrentUser.OpenSubKey(AplicacaoModel.CHAVE_INICIAR))
+                Assert.Null(chave.GetValue("Print_IxvaRel"));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using Microsoft.Win32;
 using Print_IxvaRel.Objetos;
 
 namespace Print_IxvaRel.Model
@@ -22,7 +23,26 @@ namespace Print_IxvaRel.Model
         {
             data.pastaImpressao = pConfiguracao.pastaImpressao;
             data.avisarArquivosNovosPasta = pConfiguracao.avisarArquivosNovosPasta;
+            data.iniciarJuntoWindows = pConfiguracao.iniciarJuntoWindows;
             data.Save();
+            IniciaJuntoWindows(pConfiguracao.iniciarJuntoWindows);
+        }
+
+        internal const string CHAVE_INICIAR = @"Software\Microsoft\Windows\CurrentVersion\Run";
+
+        /// <summary>
+        /// Registers the program, started in the tray (/m), to start with Windows for the current
+        /// user, or removes that entry.
+        /// </summary>
+        private void IniciaJuntoWindows(bool pIniciar)
+        {
+            using (RegistryKey chave = Registry.CurrentUser.CreateSubKey(CHAVE_INICIAR))
+            {
+                if (pIniciar)
+                    chave.SetValue("Print_IxvaRel", "\"" + typeof(AplicacaoModel).Assembly.Location + "\" /m");
+                else
+                    chave.DeleteValue("Print_IxvaRel", false);
+            }
         }
                 
         internal string[] PesquisaArquivosNaPasta(string pPasta)
@@ -60,6 +80,8 @@ namespace Print_IxvaRel.Model
 
         internal string GetPastaImpressao()
         {
+            if (!String.IsNullOrEmpty(data.pastaImpressao))
+                return data.pastaImpressao;
             string pasta = Environment.CurrentDirectory + @"\Temp";
             if (!System.IO.Directory.Exists(pasta))
             {
