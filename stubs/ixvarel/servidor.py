@@ -59,7 +59,7 @@ class Requisicao(BaseHTTPRequestHandler):
         m = re.search(r"sessao=(\w+)", self.headers.get("Cookie", ""))
         return m and m.group(1)
 
-    def cliente(self):
+    def codigo(self):
         """The code of the session's client, or None without a session."""
         return self.server.sessoes.get(self.sessao())
 
@@ -80,7 +80,7 @@ class Requisicao(BaseHTTPRequestHandler):
         self.wfile.write(dados)
 
     def do_GET(self):
-        codigo = self.cliente()
+        codigo = self.codigo()
         if self.path == LOGIN:
             self.responde("<html><body><h1>IxvaRel</h1><p>Entre com empresa, usuário e senha.</p></body></html>")
         elif codigo is None:
@@ -110,7 +110,7 @@ class Requisicao(BaseHTTPRequestHandler):
             self.server.sessoes.pop(self.sessao(), None)
             self.redireciona(LOGIN)
             return
-        codigo = self.cliente()
+        codigo = self.codigo()
         cliente = self.server.clientes.get(codigo)
         if codigo is None:
             self.redireciona(LOGIN)
