@@ -74,6 +74,12 @@ namespace Print_IxvaRel.Tests
             Assert.Equal(new[] { 10, 20 }, pastas.Select(p => p.id));
             Assert.Equal(new[] { "2026", "2027" }, model.GetListSubPastas(usuario, pastas[0]).Select(s => s.nome));
             Assert.Null(model.GetListSubPastas(usuario, null));
+            model.AbortaRequisicaoAtual();
+
+            model.data.site = servidor.Site + "/fora";
+            Assert.Empty(model.GetListEmpresas(usuario));
+            Assert.Empty(model.GetListPastas(usuario));
+            Assert.Null(model.GetListSubPastas(usuario, pastas[0]));
         }
 
         [Fact]

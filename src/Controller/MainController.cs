@@ -175,7 +175,7 @@ namespace Print_IxvaRel.Controller
         {
             System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
             subPastas = usuarioModel.GetListSubPastas(usuario, documento.pasta);
-            System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            System.Windows.Input.Mouse.OverrideCursor = null;
             PropriedadeAlterada();
         }
 

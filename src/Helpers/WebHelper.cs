@@ -34,7 +34,7 @@ namespace Print_IxvaRel.Helpers
         public string GetUrlFormatada(string pUrl)
         {            
             string s1 = pUrl.LastIndexOf('/') == pUrl.Length-1 ? pUrl : pUrl + "/";
-            string s2 = s1.Substring(0, 7) == "http://" ? s1 : "http://"+s1;
+            string s2 = s1.StartsWith("http://") || s1.StartsWith("https://") ? s1 : "http://"+s1;
             return s2;
         }
 
@@ -67,40 +67,37 @@ namespace Print_IxvaRel.Helpers
                         requestStream.Write(formitembytes, 0, formitembytes.Length);
                     }
                     
-                    // This separator is written even when no file part follows, and then the body
-                    // has no closing "--" boundary.
-                    requestStream.Write(boundarybytes, 0, boundarybytes.Length);
-
                     const string headerTemplate = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: {2}\r\n\r\n";
                     foreach (ParametroPost param in pParametros.Where(x => x.tipo == ParametroPost.TipoFile))
                     {
+                        requestStream.Write(boundarybytes, 0, boundarybytes.Length);
                         string header = string.Format(headerTemplate, param.nome, param.valor, param.contentType);
                         byte[] headerbytes = System.Text.Encoding.UTF8.GetBytes(header);
                         requestStream.Write(headerbytes, 0, headerbytes.Length);
 
-                        FileStream fileStream = new FileStream(param.valor, FileMode.Open, FileAccess.Read);
-                        byte[] buffer = new byte[4096];
-                        int bytesRead = 0;
-                        while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
+                        using (FileStream fileStream = new FileStream(param.valor, FileMode.Open, FileAccess.Read))
                         {
-                            requestStream.Write(buffer, 0, bytesRead);
+                            byte[] buffer = new byte[4096];
+                            int bytesRead = 0;
+                            while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
+                            {
+                                requestStream.Write(buffer, 0, bytesRead);
+                            }
                         }
-                        fileStream.Close();
-                        // The closing boundary goes after each file, so only one file part per
-                        // request makes a well-formed body.
-                        byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
-                        requestStream.Write(trailer, 0, trailer.Length);
                     }
-                    
-                    requestStream.Close();
+                    // The closing boundary goes once, after the last part.
+                    byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
+                    requestStream.Write(trailer, 0, trailer.Length);
 
                 }
+                requestStream.Close();
             }
             catch (Exception ex)
             {
-                // A failure while writing the body is only shown to the user; the request is still
-                // sent below.
+                // A failure while writing the body is shown to the user, and nothing is sent.
                 System.Windows.Forms.MessageBox.Show(ex.Message);
+                FechaConexao();
+                return null;
             }
 
             WebResponse webResponse = null;
@@ -111,6 +108,8 @@ namespace Print_IxvaRel.Helpers
             }
             catch (Exception ex)
             {
+                // An HTTP error status comes with a response of its own, closed here too.
+                webResponse = webResponse ?? (ex as WebException)?.Response;
                 if (webResponse != null)
                 {
                     webResponse.Close();
@@ -175,11 +174,13 @@ namespace Print_IxvaRel.Helpers
             try
             {
                 webResponse = requisicaoWeb.GetResponse();
-                StreamReader s = new StreamReader(webResponse.GetResponseStream());
-                return s.ReadToEnd();
+                using (StreamReader s = new StreamReader(webResponse.GetResponseStream()))
+                    return s.ReadToEnd();
             }
             catch (Exception ex)
             {
+                // An HTTP error status comes with a response of its own, closed here too.
+                webResponse = webResponse ?? (ex as WebException)?.Response;
                 if (webResponse != null)
                 {
                     webResponse.Close();
@@ -214,7 +215,7 @@ namespace Print_IxvaRel.Helpers
 
         internal void AbortaRequisicao()
         {
-            requisicaoWeb.Abort();
+            requisicaoWeb?.Abort();
         }
     }
 

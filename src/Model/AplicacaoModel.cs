@@ -54,7 +54,11 @@ namespace Print_IxvaRel.Model
             }
             else
             {
-                System.Windows.MessageBox.Show("Pasta não existe: " + pPasta + ".  Deseja cria-la?", "Pasta");
+                if (System.Windows.MessageBox.Show("Pasta não existe: " + pPasta + ".  Deseja cria-la?", "Pasta", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                {
+                    System.IO.Directory.CreateDirectory(pPasta);
+                    arquivos = new string[0];
+                }
             }
             return arquivos;
         }

@@ -73,8 +73,8 @@ namespace Print_IxvaRel.Model
             // The server session cookie is kept by webHelper, so this only returns the caller's
             // companies after Autentica has succeeded on the same instance.
             WebResponse resp = webHelper.Requisicao(URL_JSON + "get-empresa", lst_pam);
-            // Requisicao can return null, and then this line throws instead of returning an empty
-            // list.
+            // Requisicao returns null when the request fails, and then the list is empty.
+            if (resp == null) return new List<Empresa>();
             StreamReader s = new StreamReader(resp.GetResponseStream());
             List<Empresa> lst_retorno = webHelper.ParseJsonTo<List<Empresa>>(s.ReadToEnd());
             resp.Close();
@@ -86,6 +86,7 @@ namespace Print_IxvaRel.Model
             List<ParametroPost> lst_pam = new List<ParametroPost>{
 				 new ParametroPost{tipo = ParametroPost.TipoAlpha,nome="inp_codigo",valor = pUsuario.codigoCliente.ToString() }};
             WebResponse resp = webHelper.Requisicao(URL_JSON + "get-pastas", lst_pam);
+            if (resp == null) return new List<Pasta>();
             StreamReader s = new StreamReader(resp.GetResponseStream());
             List<Pasta> lst_retorno = webHelper.ParseJsonTo<List<Pasta>>(s.ReadToEnd());
             resp.Close();
@@ -94,7 +95,8 @@ namespace Print_IxvaRel.Model
 
         internal List<SubPasta> GetListSubPastas(Usuario pUsuario, Pasta pPasta)
         {
-            // A null folder yields null rather than an empty list, so callers must check for null.
+            // A null folder or a failed request yields null rather than an empty list, so callers
+            // must check for null.
             if (pPasta != null)
             {
                 List<ParametroPost> lst_pam = new List<ParametroPost>{
@@ -102,6 +104,7 @@ namespace Print_IxvaRel.Model
                     ,new ParametroPost{tipo = ParametroPost.TipoAlpha,nome="inp_pasta_id",valor=pPasta.id.ToString()}
                 };
                 WebResponse resp = webHelper.Requisicao(URL_JSON + "get-subpastas", lst_pam);
+                if (resp == null) return null;
                 StreamReader s = new StreamReader(resp.GetResponseStream());
                 string json = s.ReadToEnd();
                 resp.Close();
@@ -194,8 +197,7 @@ namespace Print_IxvaRel.Model
 
         internal void AbortaRequisicaoAtual()
         {
-            // Works only while a request created by this instance exists; otherwise requisicaoWeb
-            // may be null.
+            // Does nothing while no request of this instance is in flight.
             webHelper.AbortaRequisicao();
         }
 

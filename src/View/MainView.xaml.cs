@@ -124,7 +124,8 @@ namespace Print_IxvaRel.View
 
         private void asyncLogin_Execute(object sender, DoWorkEventArgs e)
         {
-            controller.SetPassword(pswSenha.Password.ToString());
+            // The password is read on the UI thread and handed over in e.Argument.
+            controller.SetPassword(e.Argument.ToString());
             controller.Login();
         }
 
@@ -134,6 +135,8 @@ namespace Print_IxvaRel.View
         /// </summary>
         private void asyncLogin_Retorno(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+                MessageBox.Show(e.Error.Message);
             HabilitaDocumento(controller.isAutenticado);
             SetEmProgresso(false);
         }
@@ -307,26 +310,21 @@ namespace Print_IxvaRel.View
             {
                 HabilitaDocumento(false);
                 SetEmProgresso(true);
-                asyncLogin.RunWorkerAsync();
+                asyncLogin.RunWorkerAsync(pswSenha.Password);
             }
             else
             {
                 if (!asyncLogin.CancellationPending)
                 {
                     controller.AbortaRequisicao();
-                    asyncLogin.Dispose();
+                    asyncLogin.CancelAsync();
 
                     btnLogin.Content = "Cancelando...";
-                    System.Threading.Thread.Sleep(5000);
-                    while (asyncLogin.CancellationPending)
-                        System.Threading.Thread.Sleep(1000);
-
-                    SetEmProgresso(true);
                 }
                 else
                 {
                     InicializaAsyncLogin();
-                    asyncLogin.RunWorkerAsync();
+                    asyncLogin.RunWorkerAsync(pswSenha.Password);
                     SetEmProgresso(true);
                 }
             }
@@ -366,6 +364,7 @@ namespace Print_IxvaRel.View
                     pgbEnvio.Visibility = System.Windows.Visibility.Hidden;
                     btnEnviarDocumento.Content = "Cancelando...";
                     asyncEnvioArquivo.CancelAsync();
+                    controller.AbortaRequisicao();
                 }
             }
         }
