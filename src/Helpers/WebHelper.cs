@@ -109,7 +109,7 @@ namespace Print_IxvaRel.Helpers
             catch (Exception ex)
             {
                 // An HTTP error status comes with a response of its own, closed here too.
-                webResponse = webResponse ?? (ex as WebException)?.Response;
+                webResponse = (ex as WebException)?.Response;
                 if (webResponse != null)
                 {
                     webResponse.Close();
