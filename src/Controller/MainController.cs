@@ -97,8 +97,7 @@ namespace Print_IxvaRel.Controller
 
         public bool ExistOutraInstancia()
         {
-            bool qtdInstancias = aplicacaoModel.VerificaInstanciaUnica();
-            return qtdInstancias;
+            return aplicacaoModel.VerificaInstanciaUnica();
         }
 
         public bool Login()
@@ -230,8 +229,7 @@ namespace Print_IxvaRel.Controller
                 if (documento.arquivo == null)
                     documento.arquivo = arquivo;
                 PropriedadeAlterada();
-                bool isArquivo = arquivo != null;
-                return isArquivo;
+                return arquivo != null;
             }
             return false;
         }

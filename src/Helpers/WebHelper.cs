@@ -200,16 +200,12 @@ namespace Print_IxvaRel.Helpers
               
         public T ParseJsonTo<T>(string pJson)
         {
-            // T needs a public parameterless constructor; the instance is made only to obtain its
-            // type.
-            T t = Activator.CreateInstance<T>();
             // The text is encoded as UTF-16; DataContractJsonSerializer detects that encoding from
             // the bytes.
             using (MemoryStream ms = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(pJson)))
             {
-                DataContractJsonSerializer ser = new DataContractJsonSerializer(t.GetType());   
-                t = (T)ser.ReadObject(ms);            
-                return t;
+                DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(T));
+                return (T)ser.ReadObject(ms);
             }
         }
 

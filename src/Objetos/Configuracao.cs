@@ -1,5 +1,3 @@
-using MahApps.Metro.Controls;
-
 namespace Print_IxvaRel.Objetos
 {
     public class Configuracao 

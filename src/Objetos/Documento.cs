@@ -108,8 +108,7 @@ namespace Print_IxvaRel.Objetos
 
         public string GetPastaArquivo()
         {
-            string _pasta = arquivo.Substring(0, arquivo.LastIndexOf('\\'));
-            return _pasta;
+            return arquivo.Substring(0, arquivo.LastIndexOf('\\'));
         }
 
         internal string GetDataVencimentoString()
@@ -134,13 +133,13 @@ namespace Print_IxvaRel.Objetos
             if (subPasta != null)
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "opt_subpasta1", valor = subPasta.id.ToString() });
             lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_titulo", valor = titulo });
-            lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoFile, contentType = FileHelper.GetContentType(arquivo), nome = "inp_arquivo[]", valor = arquivo }); ;
+            lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoFile, contentType = FileHelper.GetContentType(arquivo), nome = "inp_arquivo[]", valor = arquivo });
             lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_obs", valor = observacao });
             if (tipoVencimento == 0)
             {
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "rad_opcao", valor = "opt1" });
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_dataVencimento", valor = GetDataVencimentoString() });
-                lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_qtdDias", valor = diasAntesAvisar.ToString() }); ;
+                lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_qtdDias", valor = diasAntesAvisar.ToString() });
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_qtdDiasExcluir", valor = diasDepoisExcluir.ToString() });
             }
             if (tipoVencimento == 1)

@@ -63,8 +63,6 @@ namespace Print_IxvaRel.View
         /// </summary>
         private void AsyncScannerDeArquivos()
         {
-            TimeSpan ti = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-
             execucao = new DispatcherTimer();
             execucao.Interval = TimeSpan.FromSeconds(5);
             execucao.Tick += new EventHandler((object s, EventArgs a) =>
@@ -125,7 +123,7 @@ namespace Print_IxvaRel.View
         private void asyncLogin_Execute(object sender, DoWorkEventArgs e)
         {
             // The password is read on the UI thread and handed over in e.Argument.
-            controller.SetPassword(e.Argument.ToString());
+            controller.SetPassword((string)e.Argument);
             controller.Login();
         }
 
@@ -234,8 +232,6 @@ namespace Print_IxvaRel.View
                 tabDocumento.Visibility = Visibility.Hidden;
                 tabConfiguracoes.IsSelected = true;
                 lblAvisoLogin.Content = "* Acesso negado.";
-
-                BrushConverter bc = new BrushConverter();
                 lblAvisoLogin.Background = Brushes.Red;
             }
         }
