@@ -135,14 +135,14 @@ namespace Print_IxvaRel.Objetos
             lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_titulo", valor = titulo });
             lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoFile, contentType = FileHelper.GetContentType(arquivo), nome = "inp_arquivo[]", valor = arquivo });
             lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_obs", valor = observacao });
-            if (tipoVencimento == 0)
+            if (tipoVencimento == (int)TipoVencimento.VencimentoAviso)
             {
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "rad_opcao", valor = "opt1" });
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_dataVencimento", valor = GetDataVencimentoString() });
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_qtdDias", valor = diasAntesAvisar.ToString() });
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_qtdDiasExcluir", valor = diasDepoisExcluir.ToString() });
             }
-            if (tipoVencimento == 1)
+            if (tipoVencimento == (int)TipoVencimento.Exclusao)
             {
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "rad_opcao", valor = "opt2" });
                 lstParametros.Add(new Helpers.ParametroPost() { tipo = Helpers.ParametroPost.TipoAlpha, nome = "inp_dataExcluirEm", valor = GetDataExclusaoString() });
