@@ -12,7 +12,7 @@ namespace Print_IxvaRel.Tests
         public void UsuarioSalvoVoltaComASenhaCifrada()
         {
             var usuario = new Usuario { codigoCliente = "100", login = "ana" };
-            usuario.SetPasword("segredo");
+            usuario.SetSenha("segredo");
             new UsuarioModel().SalvaUsuario(usuario);
 
             var salvo = new UsuarioModel().GetUsuario();

@@ -59,9 +59,9 @@ namespace Print_IxvaRel.Tests
         /// </summary>
         void Entra()
         {
-            usuario.SetPasword("errada");
+            usuario.SetSenha("errada");
             Assert.False(model.Autentica(usuario));
-            usuario.SetPasword("segredo");
+            usuario.SetSenha("segredo");
             Assert.True(model.Autentica(usuario));
         }
 

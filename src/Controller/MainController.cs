@@ -12,7 +12,7 @@ namespace Print_IxvaRel.Controller
         public bool isArquivoEnviado = false;
         Model.UsuarioModel usuarioModel = new Model.UsuarioModel();
         Model.AplicacaoModel aplicacaoModel = new Model.AplicacaoModel();
-        private string pastaNaoEncotrada;
+        private string pastaNaoEncontrada;
         private string ultimoArquivoEncontrado;
         private Usuario _usuario;
         private Configuracao _configuracao;
@@ -124,7 +124,7 @@ namespace Print_IxvaRel.Controller
 
         internal void SetPassword(string pSenha)
         {
-            usuario.SetPasword(pSenha, true);
+            usuario.SetSenha(pSenha, true);
         }
 
         internal string GetPassword()
@@ -210,11 +210,11 @@ namespace Print_IxvaRel.Controller
         {
             string pasta = aplicacaoModel.GetPastaImpressao();
             string[] arquivos = null;
-            if (pasta != pastaNaoEncotrada)
+            if (pasta != pastaNaoEncontrada)
                 arquivos = aplicacaoModel.PesquisaArquivosNaPasta(pasta);
             if (arquivos == null)
             {
-                pastaNaoEncotrada = pasta;
+                pastaNaoEncontrada = pasta;
                 return false;
             }
             else if (arquivos.Length > 0)

@@ -29,7 +29,7 @@ namespace Print_IxvaRel.Model
             Usuario u = new Usuario() { codigoCliente = data.codigoCliente, login = data.login };
             // The stored password is already in its encrypted form, so it is loaded without
             // encrypting it again.
-            u.SetPasword(data.senha, false);
+            u.SetSenha(data.senha, false);
             return u;
         }
 

@@ -55,7 +55,7 @@ namespace Print_IxvaRel.Objetos
         /// With pCriptografa false the text is stored as given, so it must already be in the form
         /// Descriptografa reads back.
         /// </summary>
-        internal void SetPasword(string pSenha, bool pCriptografa = true)
+        internal void SetSenha(string pSenha, bool pCriptografa = true)
         {
             this.senha = pCriptografa ? this.cripto.Criptografa(pSenha) : pSenha;
         }

@@ -373,7 +373,7 @@ namespace Print_IxvaRel.View
         }
         #endregion
 
-        #region TabeItem Documento
+        #region TabItem Documento
         /// <summary>
         /// These handlers are shared by the three tab header labels; leaving restores #FF990000,
         /// the colour set in the XAML.
