@@ -33,9 +33,8 @@ namespace Print_IxvaRel.Helpers
 
         public string GetUrlFormatada(string pUrl)
         {            
-            string s1 = pUrl.LastIndexOf('/') == pUrl.Length-1 ? pUrl : pUrl + "/";
-            string s2 = s1.StartsWith("http://") || s1.StartsWith("https://") ? s1 : "http://"+s1;
-            return s2;
+            string url = pUrl.LastIndexOf('/') == pUrl.Length-1 ? pUrl : pUrl + "/";
+            return url.StartsWith("http://") || url.StartsWith("https://") ? url : "http://"+url;
         }
 
         public WebResponse Requisicao(string pUrlSite, List<ParametroPost> pParametros)
